@@ -38,6 +38,8 @@ namespace AppServer
 
         static string Texto(object valor)
         {
+            if (valor == null)
+                return "null";
             if (valor is object[])
                 return "[" + string.Join(",", ((object[])valor).Select(Texto)) + "]";
             if (valor is byte[])
