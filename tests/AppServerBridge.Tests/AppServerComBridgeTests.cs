@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using AppServerBridge;
 using Xunit;
@@ -14,7 +15,7 @@ namespace AppServerBridge.Tests
         const string Direccion = "net.tcp://localhost:8531/PriveVio";
         ServiceHost host = AppServerWcf.Iniciar(Direccion, "kactus", "clave", new[] { "empleados", "cargos" });
         AppServerComBridge bridge = new AppServerComBridge();
-        StringWriter llamadas = new StringWriter();
+        Llamadas llamadas = new Llamadas();
 
         public AppServerComBridgeTests()
         {
@@ -114,6 +115,11 @@ namespace AppServerBridge.Tests
             string error;
             Assert.Equal(0, bridge.EjecutarSQL(new object[] { "UPDATE cargos SET nombre = 'x'" }, out datos, out error));
             Assert.Equal(new object[] { "UPDATE cargos SET nombre = 'x'" }, datos);
+
+            llamadas.Lenta = "EjecutarSQL";
+            COMException ex = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "DELETE cargos" }, out datos, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Assert.Equal(1, Veces("EjecutarSQL [DELETE cargos]"));
         }
 
         [Fact]
@@ -151,6 +157,11 @@ namespace AppServerBridge.Tests
             Assert.Equal(0, errores);
             bridge.AS_Execute("cargos", "DELETE", ref parametros, ref owner);
             Assert.Contains("AS_Execute [cargos,DELETE,p,o]", llamadas.ToString());
+
+            llamadas.Lenta = "AS_ApplyUpdates";
+            COMException ex = Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("empleados", new byte[] { 2 }, -1, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Assert.Equal(1, Veces("AS_ApplyUpdates [empleados"));
         }
 
         [Fact]
@@ -176,7 +187,7 @@ namespace AppServerBridge.Tests
 
             Reiniciar("clave");
             Assert.NotNull(bridge.AS_GetRecords("empleados", -1, out registros, 0, "", ref parametros, ref owner));
-            Assert.Equal(3, llamadas.ToString().Split(new[] { "ProgramLogin [kactus,clave]" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(3, Veces("ProgramLogin [kactus,clave]"));
 
             Reiniciar("otra");
             COMException ex = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
@@ -185,6 +196,24 @@ namespace AppServerBridge.Tests
             Reiniciar("clave");
             ex = Assert.Throws<COMException>(() => bridge.AS_GetProviderNames());
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+        }
+
+        // Holds the server on the named call longer than the client's sendTimeout (App.config): a late reply.
+        class Llamadas : StringWriter
+        {
+            public string Lenta = "-";
+
+            public override void WriteLine(string valor)
+            {
+                base.WriteLine(valor);
+                if (valor.StartsWith(Lenta))
+                    Thread.Sleep(3000);
+            }
+        }
+
+        int Veces(string llamada)
+        {
+            return llamadas.ToString().Split(new[] { llamada }, StringSplitOptions.None).Length - 1;
         }
 
         static string Texto(object paquete)

@@ -18,6 +18,7 @@ namespace AppServerBridge
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
+            DateTime inicio = DateTime.Now;
             try
             {
                 object result;
@@ -43,8 +44,10 @@ namespace AppServerBridge
 
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
+                if (DateTime.Now - inicio >= ((IContextChannel)com).OperationTimeout)
+                    throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + Message);
                 InicializaServer();
                 object result;
 
@@ -466,6 +469,7 @@ namespace AppServerBridge
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
+            DateTime inicio = DateTime.Now;
             try
             {
                 object[] myArr = (object[])pDataIN;
@@ -488,8 +492,10 @@ namespace AppServerBridge
                 pDataOUT = pDataOut;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
+                if (DateTime.Now - inicio >= ((IContextChannel)com).OperationTimeout)
+                    throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + "  " + Message);
                 InicializaServer();
                 object[] myArr = (object[])pDataIN;
                 object[] pDataOut;
