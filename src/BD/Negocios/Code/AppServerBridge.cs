@@ -13,8 +13,8 @@ namespace AppServerBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_endpointName;
+        private string g_address;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -247,7 +247,7 @@ namespace AppServerBridge
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_endpointName, g_address);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -257,11 +257,11 @@ namespace AppServerBridge
 
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string endpointName, string address)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            g_endpointName = endpointName;
+            g_address = address;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(endpointName, address).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -6,7 +6,7 @@ namespace AppServerBridge
     [Guid("C05C2213-0829-4613-AEBE-D73298676B39"),ComVisible(true)]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string endpointName, string address);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);

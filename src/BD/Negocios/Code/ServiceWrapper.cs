@@ -6,9 +6,9 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string endpointName, string address)
         {
-            Channel = new ChannelFactory<T>(valueA, new EndpointAddress(valueB)).CreateChannel();
+            Channel = new ChannelFactory<T>(endpointName, new EndpointAddress(address)).CreateChannel();
         }
     }
 }
