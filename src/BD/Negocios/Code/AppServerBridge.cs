@@ -70,7 +70,7 @@ namespace AppServerBridge
 
             object[] vcMatrizParams;
 
-            if (Params is object[] && !(Params is System.DBNull))   
+            if (Params is object[])
                 vcMatrizParams = (object[])Params;   
             else
             {   
@@ -421,8 +421,7 @@ namespace AppServerBridge
             try
             {
                 object[] myArr = (object[]) pDataIN;
-                int result = com.GenerarRMT(myArr);
-                return result;
+                return com.GenerarRMT(myArr);
             }
             catch (FaultException fe)
             {
